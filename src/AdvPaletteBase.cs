@@ -15,6 +15,7 @@ namespace Advance.AdvPalette
     public interface IAdvPaletteManagerProxy
     {
         int IssueCommand(string command);
+        void IsCommandActive(out int isCommandActive);
     }
 
     [GuidAttribute("B66EFB51-8A0C-4EE9-8980-01FCEB91D908")]
