@@ -45,7 +45,6 @@ namespace Advance.AdvPalette
             DataPath = paletteDataPath;
             PaletteData = PaletteData.Load(paletteDataPath + paletteName + ".xml");
             BitmapUtils = new BitmapUtils(resourcePath, paletteDataPath);
-            s_Palettes.Add(this);
 
             Title = paletteName;
             tbTitle.Text = paletteName;
@@ -74,6 +73,7 @@ namespace Advance.AdvPalette
             }
 
             ShowItems();
+            s_Palettes.Add(this);
         }
 
         public IntPtr HwndParent { get; set; }

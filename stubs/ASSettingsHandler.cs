@@ -29,8 +29,8 @@ namespace Autodesk.AdvanceSteel.ASSettings
         }
 
         /// <summary>
-        /// Names of the keys right under keyPath. The palettes pass false for the second argument;
-        /// the registry's own children are listed either way.
+        /// Names of the keys right under keyPath or, when recursive, the paths of all keys below it
+        /// relative to it.
         /// </summary>
         public List<string> GetAllChildKeyNames(string keyPath, bool bRecursive)
         {
@@ -40,7 +40,7 @@ namespace Autodesk.AdvanceSteel.ASSettings
                 return m_Document.Root.Elements("Key")
                     .Select(key => (string)key.Attribute("Path"))
                     .Where(path => path.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
-                    .Select(path => path.Substring(prefix.Length).Split('\\')[0])
+                    .Select(path => bRecursive ? path.Substring(prefix.Length) : path.Substring(prefix.Length).Split('\\')[0])
                     .Distinct(StringComparer.OrdinalIgnoreCase)
                     .ToList();
             }
