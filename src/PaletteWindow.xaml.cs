@@ -72,7 +72,7 @@ namespace Advance.AdvPalette
                 cdRightColumn.Width = new GridLength(kDefaultSideBarWidth);
             }
 
-            ShowItems();
+            ShowCategory();
             s_Palettes.Add(this);
         }
 
@@ -161,6 +161,15 @@ namespace Advance.AdvPalette
         internal void SelectCategory(PaletteCategory pc)
         {
             m_SelectedCategory = pc;
+            ShowCategory();
+        }
+
+        // Lists the categories in the side bar again, then the items of the selected one. Item
+        // states change neither, so SetItemState draws the items alone.
+        private void ShowCategory()
+        {
+            if (SideBar != null)
+                SideBar.UpdateCategories(m_SelectedCategory);
             ShowItems();
         }
 
@@ -176,9 +185,6 @@ namespace Advance.AdvPalette
             rows.Children.Add(row);
             MainGrid.Children.Clear();
             MainGrid.Children.Add(rows);
-
-            if (SideBar != null)
-                SideBar.UpdateCategories(m_SelectedCategory);
 
             if (m_SelectedCategory == null)
                 return;
@@ -317,7 +323,7 @@ namespace Advance.AdvPalette
             SavePalette();
         }
 
-        // Saves the palette to the user data path and draws it again.
+        // Saves the palette to the user data path and draws it again, side bar included.
         private void SavePalette()
         {
             try
@@ -327,7 +333,7 @@ namespace Advance.AdvPalette
             catch (Exception)
             {
             }
-            ShowItems();
+            ShowCategory();
         }
 
         /// <summary>
