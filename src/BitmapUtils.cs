@@ -109,9 +109,9 @@ namespace Advance.AdvPalette
             BitmapImage img = null;
 
             // First step: is the image path relative or absolute?
-            if (File.Exists(image)) // Absolute path
+            if (File.Exists(image)) // Absolute path, or relative to the current directory
             {
-                img = new BitmapImage(new Uri(image, UriKind.Absolute));
+                img = new BitmapImage(new Uri(Path.GetFullPath(image), UriKind.Absolute));
                 // A frozen image can be used from threads other than the one that created it.
                 img.Freeze();
             }
@@ -127,6 +127,9 @@ namespace Advance.AdvPalette
 
             // Second step: search the image in the different assemblies:
 
+            // The cache is keyed by library names and image name, as one image name may stand in
+            // several libraries.
+            string cacheKey = resourceDllName + "|" + image;
             foreach (string ass in resourceDllName.Split(new[] { ",", " " }, StringSplitOptions.RemoveEmptyEntries))
             {
                 // Each name in resourceDllName, split on commas and spaces, is tried in turn. An
@@ -135,7 +138,7 @@ namespace Advance.AdvPalette
                 {
                     // Cached entries include fallback results, so an image that once fell through
                     // to the placeholder keeps it.
-                    if (!m_Bitmaps.TryGetValue(image, out img))
+                    if (!m_Bitmaps.TryGetValue(cacheKey, out img))
                     {
                         if (!string.IsNullOrEmpty(ass))
                         {
@@ -162,7 +165,9 @@ namespace Advance.AdvPalette
                                 {
                                     img = new BitmapImage();
                                     img.BeginInit();
-                                    img.CacheOption = BitmapCacheOption.None;
+                                    // OnLoad decodes the whole stream during EndInit, so the
+                                    // stream can be disposed right after.
+                                    img.CacheOption = BitmapCacheOption.OnLoad;
                                     img.StreamSource = stream;
                                     img.EndInit();
                                     img.StreamSource.Dispose();
@@ -255,8 +260,8 @@ namespace Advance.AdvPalette
             if (img == null)
                 img = GetImageRelativeToXML(image);
 
-            if (!m_Bitmaps.ContainsKey(image))
-                m_Bitmaps.Add(image, img);
+            if (!m_Bitmaps.ContainsKey(cacheKey))
+                m_Bitmaps.Add(cacheKey, img);
 
             return img;
         }
@@ -298,7 +303,7 @@ namespace Advance.AdvPalette
 
         /// <summary>
         /// Looks up "Advance.AdvPalette.Resources." plus the name, so "Samples.x.png" becomes
-        /// "Advance.AdvPalette.Resources.Samples.x.png". It never returns null.
+        /// "Advance.AdvPalette.Resources.Samples.x.png". It returns null when there is no such resource.
         /// </summary>
         public static BitmapImage GetImageFromAppResources(string image)
         {
@@ -306,6 +311,7 @@ namespace Advance.AdvPalette
             try
             {
                 img.BeginInit();
+                img.CacheOption = BitmapCacheOption.OnLoad;
                 img.StreamSource = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("Advance.AdvPalette.Resources." + image);
                 img.EndInit();
                 img.StreamSource.Dispose(); // in case StreamSource is disposable
@@ -314,6 +320,7 @@ namespace Advance.AdvPalette
             }
             catch (Exception)
             {
+                img = null;
             }
 
             return img;

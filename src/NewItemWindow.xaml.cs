@@ -155,7 +155,8 @@ namespace Advance.AdvPalette
 
                 ImageBrush selectBrush = new ImageBrush(BitmapUtils.GetImageFromAppResources("SelectPicture.png"));
                 selectBrush.Stretch = System.Windows.Media.Stretch.Uniform;
-                // The same transform object is reused, so the folder brush shares these values.
+                // A copy keeps the centre and leaves the folder brush at its own scale.
+                scaleTransform = scaleTransform.Clone();
                 scaleTransform.ScaleX = 0.9;
                 scaleTransform.ScaleY = 0.9;
                 selectBrush.Transform = scaleTransform;
