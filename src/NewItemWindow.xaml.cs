@@ -209,7 +209,7 @@ namespace Advance.AdvPalette
 
                 // In display style 1, the background comes from the preview resource DLL when one
                 // is named; otherwise it comes from the normal resource DLL.
-                if (m_PaletteWindow.PaletteData.PaletteDisplayStyle == 1 && !string.IsNullOrEmpty(m_PaletteWindow.PaletteData.PreviewResourceDll))
+                if (m_PaletteWindow.PaletteData.PaletteDisplayStyle == PaletteData.DisplayStyle.kIconRowsWithPreview && !string.IsNullOrEmpty(m_PaletteWindow.PaletteData.PreviewResourceDll))
                 {
                     bkgPicture = m_PaletteWindow.BitmapUtils.GetImage(m_PaletteWindow.PaletteData.Image, m_PaletteWindow.PaletteData.PreviewResourceDll, true);
                 }
@@ -238,7 +238,7 @@ namespace Advance.AdvPalette
 
                 // The preview section is shown only in display style 1 and only for items.
                 // Otherwise its rows collapse and the window shrinks to 300.
-                if (m_PaletteWindow.PaletteData.PaletteDisplayStyle != 1 || m_ItemType == HideButton.NewItemType.kCategory)
+                if (m_PaletteWindow.PaletteData.PaletteDisplayStyle != PaletteData.DisplayStyle.kIconRowsWithPreview || m_ItemType == HideButton.NewItemType.kCategory)
                 {
                     // With GridUnitType.Auto the 20 is ignored and the row sizes to its content.
                     // Once that content is collapsed, the row takes no space.
@@ -430,7 +430,7 @@ namespace Advance.AdvPalette
                 {
                     // In display style 1, a missing preview picture falls back to
                     // "StartPicture.gif" so PreviewPicturePath is never left empty there.
-                    if (string.IsNullOrEmpty(m_sPicturePreview) && m_PaletteWindow.PaletteData.PaletteDisplayStyle == 1)
+                    if (string.IsNullOrEmpty(m_sPicturePreview) && m_PaletteWindow.PaletteData.PaletteDisplayStyle == PaletteData.DisplayStyle.kIconRowsWithPreview)
                     {
                         m_sPicturePreviewFullPath = "StartPicture.gif";
                     }

@@ -12,8 +12,7 @@ namespace Advance.AdvPalette
     public class PaletteData
     {
         /// <summary>
-        /// Values of PaletteDisplayStyle. They stay ints, since callers compare the style with
-        /// these names and with plain numbers alike.
+        /// Values of PaletteDisplayStyle, as stored in the file's DisplayStyle attribute.
         /// </summary>
         public static class DisplayStyle
         {

@@ -135,7 +135,7 @@ namespace Advance.AdvPalette
         {
             get
             {
-                if (PaletteData.PaletteDisplayStyle == 1 && !string.IsNullOrEmpty(PaletteData.PreviewResourceDll))
+                if (PaletteData.PaletteDisplayStyle == PaletteData.DisplayStyle.kIconRowsWithPreview && !string.IsNullOrEmpty(PaletteData.PreviewResourceDll))
                     return PaletteData.PreviewResourceDll;
                 return PaletteData.ResourceDll;
             }
