@@ -193,7 +193,7 @@ namespace Advance.AdvPalette
                     {
                         // Invoke is synchronous, so the window change finishes before IsVisible is
                         // written below on the calling thread.
-                        m_PW.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Action)(() =>
+                        m_PW.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, () =>
                         {
                             if (bShow)
                             {
@@ -210,7 +210,7 @@ namespace Advance.AdvPalette
                                     m_PW.MagnetDetach();
                             }
 
-                        }));
+                        });
 
                     }
 
@@ -260,7 +260,7 @@ namespace Advance.AdvPalette
                     }
                     else
                     {
-                        m_PW.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Action)(() =>
+                        m_PW.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, () =>
                         {
                             bool bShow = m_PW.Visibility == System.Windows.Visibility.Visible ? false : true;
 
@@ -279,7 +279,7 @@ namespace Advance.AdvPalette
 
                             ASSettingsHandler.Instance.SetValue(m_strRegistryPath, "IsVisible", (bShow == true) ? 1 : 0);
 
-                        }));
+                        });
 
                     }
                 }
@@ -535,11 +535,11 @@ namespace Advance.AdvPalette
                     }
                     else
                     {
-                        m_PW.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Action)(() =>
+                        m_PW.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, () =>
                         {
                             m_PW.SetItemState(strId, nState);
 
-                        }));
+                        });
 
                     }
                 }

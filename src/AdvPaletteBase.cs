@@ -119,13 +119,9 @@ namespace Advance.AdvPalette
                 {
                     // A proxy that implements only the base interface gets IssueCommand, and
                     // nNoInputElem is dropped.
-                    if (m_PaletteManagerProxy as IAdvPaletteManagerProxy2 != null)
+                    if (m_PaletteManagerProxy is IAdvPaletteManagerProxy2 paletteManagerProxy2)
                     {
-                        IAdvPaletteManagerProxy2 paletteManagerProxy2 = m_PaletteManagerProxy as IAdvPaletteManagerProxy2;
-                        if (paletteManagerProxy2 != null)
-                        {
-                            paletteManagerProxy2.IssueRevitCommand(command, nNoInputElem);
-                        }
+                        paletteManagerProxy2.IssueRevitCommand(command, nNoInputElem);
                     }
                     else
                     {

@@ -172,9 +172,6 @@ namespace Advance.AdvPalette
                                     img.EndInit();
                                     img.StreamSource.Dispose();
                                     img.Freeze(); // Helps to solve issue #120
-
-                                    stream.Dispose();
-                                    stream = null;
                                 }
                             }
                             else
@@ -230,10 +227,6 @@ namespace Advance.AdvPalette
                                     img.Freeze();
 
                                     bmp.Dispose();
-                                    bmp = null;
-
-                                    ms.Dispose();
-                                    ms = null;
                                 }
                                 catch (Exception)
                                 {
