@@ -145,11 +145,11 @@ namespace Advance.AdvPalette
 
                 List<string> allChildKeyNamesCollUser = ASSettingsHandler.Instance.GetAllChildKeyNames("HKEY_CURRENT_USER\\" + sKeyPath, false);
                 bool hKCU = allChildKeyNamesCollUser.Count > 0;
-                foreach (string allChildKeyNamesUser in allChildKeyNamesCollUser)
+                foreach (string userPaletteName in allChildKeyNamesCollUser)
                 {
                     // Child key names are appended to the registry path directly, with no
                     // separator added.
-                    object property = ASSettingsHandler.Instance.GetValue(m_strRegistryPath + allChildKeyNamesUser, "IsVisible", null);
+                    object property = ASSettingsHandler.Instance.GetValue(m_strRegistryPath + userPaletteName, "IsVisible", null);
 
                     if (property != null)
                     {
@@ -160,10 +160,10 @@ namespace Advance.AdvPalette
                         {
                             if (iVisible == 1)
                             {
-                                ShowPaletteInternal(allChildKeyNamesUser, bShowPalettes, false);
+                                ShowPaletteInternal(userPaletteName, bShowPalettes, false);
                                 // The palette is recorded as visible even when bShowPalettes is
                                 // false, so a later ShowPalettes(true) opens it.
-                                m_VisiblePalettes.Add(allChildKeyNamesUser);
+                                m_VisiblePalettes.Add(userPaletteName);
                             }
                         }
                     }
@@ -174,9 +174,9 @@ namespace Advance.AdvPalette
                 if (!hKCU)
                 {
                     List<string> allChildKeyNamesCollMachine = ASSettingsHandler.Instance.GetAllChildKeyNames("HKEY_LOCAL_MACHINE\\" + sKeyPath, false);
-                    foreach (string allChildKeyNamesMachine in allChildKeyNamesCollMachine)
+                    foreach (string machinePaletteName in allChildKeyNamesCollMachine)
                     {
-                        object property = ASSettingsHandler.Instance.GetValue("HKEY_LOCAL_MACHINE\\" + sKeyPath + allChildKeyNamesMachine, "IsVisible", null);
+                        object property = ASSettingsHandler.Instance.GetValue("HKEY_LOCAL_MACHINE\\" + sKeyPath + machinePaletteName, "IsVisible", null);
 
                         if (property != null)
                         {
@@ -188,8 +188,8 @@ namespace Advance.AdvPalette
                                     // Passes true here, unlike the user branch, so a visibility
                                     // taken from machine defaults goes through the registry
                                     // update.
-                                    ShowPaletteInternal(allChildKeyNamesMachine, bShowPalettes, true);
-                                    m_VisiblePalettes.Add(allChildKeyNamesMachine);
+                                    ShowPaletteInternal(machinePaletteName, bShowPalettes, true);
+                                    m_VisiblePalettes.Add(machinePaletteName);
                                 }
                             }
                         }

@@ -78,16 +78,16 @@ namespace Advance.AdvPalette
                             // But the application AdvPalette.exe is fetched to ".../Autodesk/Advance Steel XXXX/Plugins/Common/AdvancePalette" by default.
                             // So the image paths can't be found. To fix this, the location of the graphic ressources may be the executable folder.
 
-                            string ass = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                            ass = System.IO.Path.GetDirectoryName(ass);
+                            string assemblyFolderFile = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                            assemblyFolderFile = System.IO.Path.GetDirectoryName(assemblyFolderFile);
                             // GetDirectoryName returns no trailing separator, so one is added
                             // before the file name.
-                            if (!ass.EndsWith("\\"))
-                                ass += "\\";
+                            if (!assemblyFolderFile.EndsWith("\\"))
+                                assemblyFolderFile += "\\";
 
-                            ass += resourceDllName;
-                            if (File.Exists(ass))
-                                resourceAssembly = Autodesk.AdvanceSteel.ASAssemblyLocator.LoadFromAssemblyPath(ass);
+                            assemblyFolderFile += resourceDllName;
+                            if (File.Exists(assemblyFolderFile))
+                                resourceAssembly = Autodesk.AdvanceSteel.ASAssemblyLocator.LoadFromAssemblyPath(assemblyFolderFile);
                         }
 
                         // A failed load is stored as null, so a missing or unloadable library is
@@ -130,7 +130,7 @@ namespace Advance.AdvPalette
             // The cache is keyed by library names and image name, as one image name may stand in
             // several libraries.
             string cacheKey = resourceDllName + "|" + image;
-            foreach (string ass in resourceDllName.Split(new[] { ",", " " }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string dllName in resourceDllName.Split(new[] { ",", " " }, StringSplitOptions.RemoveEmptyEntries))
             {
                 // Each name in resourceDllName, split on commas and spaces, is tried in turn. An
                 // exception skips only that name.
@@ -140,9 +140,9 @@ namespace Advance.AdvPalette
                     // to the placeholder keeps it.
                     if (!m_Bitmaps.TryGetValue(cacheKey, out img))
                     {
-                        if (!string.IsNullOrEmpty(ass))
+                        if (!string.IsNullOrEmpty(dllName))
                         {
-                            Assembly resourceAssembly = GetResourceAssembly(ass);
+                            Assembly resourceAssembly = GetResourceAssembly(dllName);
                             if (resourceAssembly != null)
                             {
                                 // WPF allows accessing embed ressources more simple than GDI+
@@ -180,11 +180,11 @@ namespace Advance.AdvPalette
                                 {
                                     System.Drawing.Bitmap bmp;
 
-                                    string dllPath = ass;
-                                    if (File.Exists(ResourcePath + ass))
-                                        dllPath = ResourcePath + ass;
-                                    else if (!string.IsNullOrEmpty(AlternativeResourcePath) && File.Exists(AlternativeResourcePath + ass))
-                                        dllPath = AlternativeResourcePath + ass;
+                                    string dllPath = dllName;
+                                    if (File.Exists(ResourcePath + dllName))
+                                        dllPath = ResourcePath + dllName;
+                                    else if (!string.IsNullOrEmpty(AlternativeResourcePath) && File.Exists(AlternativeResourcePath + dllName))
+                                        dllPath = AlternativeResourcePath + dllName;
 
                                     // Only the first native library that loads is kept. Every
                                     // later native lookup reads from that same handle.
@@ -192,7 +192,7 @@ namespace Advance.AdvPalette
                                     {
                                         m_hMod = NativeMethods.LoadLibraryEx(dllPath, IntPtr.Zero, 64u);
                                         if (m_hMod != IntPtr.Zero)
-                                            m_UnmanagedResources.Add(ass);
+                                            m_UnmanagedResources.Add(dllName);
                                     }
 
                                     // Native resources are named without extension, so "icon.bmp"
