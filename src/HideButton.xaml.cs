@@ -367,7 +367,7 @@ namespace Advance.AdvPalette
 
             // Buttons for items and categories have no side bar and get a delete image; a non
             // empty category gets the inactive image.
-            if ((m_SideBar == null))
+            if (m_SideBar == null)
             {
                 ImageBrush imgBrush;
 
